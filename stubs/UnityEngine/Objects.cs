@@ -15,7 +15,7 @@ namespace UnityEngine
         {
             var map = new Dictionary<object, object>();
             GameObject copy = original.Copy(map);
-            foreach (Component c in map.Values.OfType<Component>())
+            foreach (Component c in map.Values.OfType<Component>().Where(c => !(c is Transform)))
                 foreach (var f in Engine.Fields(c.GetType()))
                 {
                     object v = f.GetValue(c);

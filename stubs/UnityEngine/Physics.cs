@@ -51,10 +51,10 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit { distance = float.PositiveInfinity };
-            foreach (BoxCollider b in Boxes())
+            foreach (BoxCollider b in Boxes().FindAll(b => (layerMask & 1 << b.gameObject.layer) != 0))
             {
                 float d = Distance(b, origin, direction);
-                if ((layerMask & 1 << b.gameObject.layer) != 0 && d <= maxDistance && d < hitInfo.distance)
+                if (d <= maxDistance && d < hitInfo.distance)
                     hitInfo = new RaycastHit { collider = b, distance = d };
             }
             return hitInfo.collider != null;
@@ -86,8 +86,9 @@ namespace UnityEngine
         static void Tell(BoxCollider a, BoxCollider b, string phase)
         {
             bool trigger = a.isTrigger || b.isTrigger;
-            a.gameObject.SendMessage((trigger ? "OnTrigger" : "OnCollision") + phase, trigger ? b : new Collision { gameObject = b.gameObject });
-            b.gameObject.SendMessage((trigger ? "OnTrigger" : "OnCollision") + phase, trigger ? a : new Collision { gameObject = a.gameObject });
+            string message = (trigger ? "OnTrigger" : "OnCollision") + phase;
+            a.gameObject.SendMessage(message, trigger ? b : new Collision { gameObject = b.gameObject });
+            b.gameObject.SendMessage(message, trigger ? a : new Collision { gameObject = a.gameObject });
         }
 
         static bool Overlap(BoxCollider a, BoxCollider b)
