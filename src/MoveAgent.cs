@@ -47,10 +47,10 @@ public partial class MoveAgent : NetworkBehaviour
     // Use this for initialization
     void Start()
     {
+        anim = GetComponent<Animator>();
         if (!isServer)
             return;
 
-        anim = GetComponent<Animator>();
         agent = GetComponent<NavMeshAgent>();
         agent.autoBraking = false;
 
@@ -82,7 +82,8 @@ public partial class MoveAgent : NetworkBehaviour
     [ClientRpc]
     public void Rpcfoot()
     {
-        PlayAudioClip(footSound, transform.position, 1f);
+        if (!isServer)
+            PlayAudioClip(footSound, transform.position, 1f);
 
     }
 
@@ -91,7 +92,6 @@ public partial class MoveAgent : NetworkBehaviour
 
         PlayAudioClip(footSound, transform.position, 1f);
         Rpcfoot();
-        Cmdfoot();
     }
 
 
@@ -149,7 +149,8 @@ public partial class MoveAgent : NetworkBehaviour
     [ClientRpc]
     public void RpcDoorOpenAudio()
     {
-        PlayAudioClip(doorOpen, transform.position, 1f);
+        if (!isServer)
+            PlayAudioClip(doorOpen, transform.position, 1f);
     }
 
 
@@ -161,7 +162,8 @@ public partial class MoveAgent : NetworkBehaviour
     [ClientRpc]
     public void RpcDoorCloseAudio()
     {
-        PlayAudioClip(doorClose, transform.position, 1f);
+        if (!isServer)
+            PlayAudioClip(doorClose, transform.position, 1f);
     }
 
 
@@ -170,14 +172,12 @@ public partial class MoveAgent : NetworkBehaviour
     {
         PlayAudioClip(doorClose, transform.position, 1f);
         RpcDoorCloseAudio();
-        CmdDoorCloseAudio();
     }
 
     public void doorOpenAudio()
     {
         PlayAudioClip(doorOpen, transform.position, 1f);
         RpcDoorOpenAudio();
-        CmdDoorOpenAudio();
     }
 
     IEnumerator Doorcoroutine(GameObject door)
@@ -254,8 +254,6 @@ public partial class MoveAgent : NetworkBehaviour
     public void deathAudio()
     {
         PlayAudioClip(DeathAudio, transform.position, 1f);
-        CmdDeathAudio();
-        RpcDeathAudio();
     }
 
     IEnumerator death()
@@ -283,7 +281,8 @@ public partial class MoveAgent : NetworkBehaviour
     [ClientRpc]
     public void RpcAttackAudio()
     {
-        PlayAudioClip(AttackAudio, transform.position, 1f);
+        if (!isServer)
+            PlayAudioClip(AttackAudio, transform.position, 1f);
     }
 
 
@@ -291,7 +290,7 @@ public partial class MoveAgent : NetworkBehaviour
     public void attackAudio()
     {
         PlayAudioClip(AttackAudio, transform.position, 1f);
-        CmdAttackAudio();
+        RpcAttackAudio();
     }
 
     IEnumerator Attack()
@@ -321,6 +320,7 @@ public partial class MoveAgent : NetworkBehaviour
 
         if (!anim.GetCurrentAnimatorStateInfo(0).IsName("Death"))
         {
+            StopCoroutine("death");
             StartCoroutine("death");
         }
         else

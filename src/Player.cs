@@ -57,12 +57,13 @@ public partial class Player : NetworkBehaviour
 	[Command]
 	public void CmdAttackAudio()
 	{
-		PlayAudioClip(AttackAudio, transform.position, 1.0f);
+		RpcAttackAudio();
 	}
 	[ClientRpc]
 	public void RpcAttackAudio()
 	{
-		PlayAudioClip(AttackAudio, transform.position, 1.0f);
+		if (!isLocalPlayer)
+			PlayAudioClip(AttackAudio, transform.position, 1.0f);
 	}
 
 	public void attackAudio()
@@ -260,10 +261,12 @@ public partial class Player : NetworkBehaviour
 		gameObject.GetComponent<Rigidbody>().isKinematic = true;
 		gameObject.GetComponentInChildren<Reaction>().enabled = false;
         GetComponent<BoxCollider>().enabled = false;
-		Kill();
+		if (!isDeath)
+			Kill();
 		
 		if (!anim.GetCurrentAnimatorStateInfo(0).IsName("Death"))
         {
+			StopCoroutine("death");
 			StartCoroutine("death");
 		}
 		else
@@ -496,6 +499,7 @@ public partial class Player : NetworkBehaviour
 		if (lifecount < 1)
 		{
 			Death();
+			isDeath = true;
 		}
 		if (!isLocalPlayer){
 			return;

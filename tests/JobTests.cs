@@ -138,10 +138,10 @@ public class JobTests
         Player player = StartGame();
         Play("Mouse0");
         Assert.Equal("Attack", State(player));
-        Assert.Equal(2, Count("♪ AttackAudio"));
+        Assert.Equal(1, Count("♪ AttackAudio"));
         Play("", "Mouse0", "wait 1.5");
         Assert.Equal("Idle", State(player));
-        Assert.Equal(2, Count("♪ AttackAudio"));
+        Assert.Equal(1, Count("♪ AttackAudio"));
     }
 
     [Fact]
@@ -217,9 +217,10 @@ public class JobTests
         Assert.True(player.GetComponent<Rigidbody>().isKinematic);
         Assert.False(player.GetComponentInChildren<Reaction>().enabled || player.GetComponent<BoxCollider>().enabled);
         Assert.Equal("Death", State(player));
-        Assert.Contains("♪ DeathAudio", Play());
+        Assert.Equal(3, Count("♪ DeathAudio"));
         Assert.False(player.enabled || player.GetComponent<Animator>().enabled);
         Assert.True(player.KillLog.activeSelf);
+        Assert.Equal(1, Count("RpcKill"));
         Assert.Equal("Computer가 Player" + player.pid + "를 죽였습니다", player.KillLog.GetComponent<Text>().text);
         Play("wait 4");
         Assert.False(player.KillLog.activeSelf);
@@ -309,6 +310,8 @@ public class JobTests
         Animator door = Get<Animator>("Door");
         Play("move Enemy 30 0 0", "", "");
         Assert.Equal("doorOpen", door.state);
+        Assert.Equal(1, Count("♪ doorClose"));
+        Assert.Equal(1, Count("♪ footSound"));
         Play("move Enemy 30 0 9", "", "move Enemy 30 0 0", "", "move Enemy 30 0 9", "", "move Enemy 30 0 0", "");
         Assert.Equal("doorOpen", door.state);
         Play("move Enemy 30 0 9", "", "");
@@ -322,7 +325,7 @@ public class JobTests
         Pin(3, 25);
         Assert.Equal(0, Count("♪ AttackAudio"));
         Pin(1.5f, 45);
-        Assert.Equal(4, Count("♪ AttackAudio"));
+        Assert.Equal(2, Count("♪ AttackAudio"));
     }
 
     [Fact]
@@ -335,7 +338,7 @@ public class JobTests
         Assert.False(enemy.agent.enabled || enemy.GetComponent<Reaction>().enabled);
         Assert.True(enemy.GetComponent<BoxCollider>().isTrigger);
         Assert.Equal("Death", State(enemy));
-        Assert.Contains("♪ DeathAudio", Play());
+        Assert.Equal(1, Count("♪ DeathAudio"));
         Assert.False(enemy.enabled || enemy.GetComponent<Animator>().enabled);
         Play("move Player " + At(enemy.transform.position), "");
         Assert.True(player.KillLog.activeSelf);

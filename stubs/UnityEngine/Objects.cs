@@ -138,6 +138,7 @@ namespace UnityEngine
     {
         public void StartCoroutine(IEnumerator routine) => Engine.Resume((this, routine, 0));
         public void StartCoroutine(string methodName) => StartCoroutine((IEnumerator)GetType().GetMethod(methodName, Engine.All).Invoke(this, null));
+        public void StopCoroutine(string methodName) => Engine.routines.RemoveAll(r => r.owner == this && r.body.GetType().Name.StartsWith("<" + methodName + ">"));
     }
 
     public class WaitForSeconds
