@@ -40,7 +40,7 @@ public partial class MoveAgent : NetworkBehaviour
     [SerializeField]
     private int doorCheckNum;
     //////////////////////////////////////
-    private int enemyLayer;
+    private int playerLayer;
     private bool isFire;
     private float nextFire;
 
@@ -69,7 +69,7 @@ public partial class MoveAgent : NetworkBehaviour
             coroutine = RandomMove(Random.Range(2.0f, 3.5f));
             StartCoroutine(coroutine);
         }
-        enemyLayer = LayerMask.NameToLayer("PLAYER");
+        playerLayer = LayerMask.NameToLayer("PLAYER");
     }
 
     [Command]
@@ -336,16 +336,16 @@ public partial class MoveAgent : NetworkBehaviour
 
     private AudioSource PlayAudioClip(AudioClip clip, Vector3 position, float volume)
     {
-        GameObject gameObject = new GameObject("One shot audio");
-        gameObject.transform.position = position;
-        AudioSource audioSource = gameObject.AddComponent<AudioSource>();
-        audioSource.clip = clip;
-        audioSource.volume = volume;
-        audioSource.maxDistance = 7f;
-        audioSource.spatialBlend = 1f;
-        audioSource.Play();
-        Destroy(gameObject, clip.length);
-        return audioSource;
+        GameObject audioSourceGameObject = new GameObject("One shot audio");
+        audioSourceGameObject.transform.position = position;
+        AudioSource audioSourceComponent = audioSourceGameObject.AddComponent<AudioSource>();
+        audioSourceComponent.clip = clip;
+        audioSourceComponent.volume = volume;
+        audioSourceComponent.maxDistance = 7f;
+        audioSourceComponent.spatialBlend = 1f;
+        audioSourceComponent.Play();
+        Destroy(audioSourceGameObject, clip.length);
+        return audioSourceComponent;
     }
 
 
@@ -401,7 +401,7 @@ public partial class MoveAgent : NetworkBehaviour
 
 
             RaycastHit hit;
-            if (Physics.Raycast(front.position, front.forward, out hit, 1f, 1 << enemyLayer))
+            if (Physics.Raycast(front.position, front.forward, out hit, 1f, 1 << playerLayer))
             {
                 isFire = true;
             }

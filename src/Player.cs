@@ -6,7 +6,7 @@ using System.Collections;
 
 public partial class Player : NetworkBehaviour
 {
-	private string strtemp;
+	private string killText;
 	[SyncVar]
 	public int lifecount = 3;
 
@@ -153,14 +153,14 @@ public partial class Player : NetworkBehaviour
 				
 
 				Debug.Log("Player에게 공격당함");
-				strtemp ="Player"+ other.GetComponent<Player>().pid+"가 Player"+this.pid+"를 죽였습니다";
+				killText ="Player"+ other.GetComponent<Player>().pid+"가 Player"+this.pid+"를 죽였습니다";
             }
 
 			if (other.tag == "Enemy")
 			{
 				
 				Debug.Log("Computer에게 공격당함");
-				strtemp = "Computer가 Player" + this.pid + "를 죽였습니다";
+				killText = "Computer가 Player" + this.pid + "를 죽였습니다";
 			}
 		}
 	}
@@ -211,7 +211,7 @@ public partial class Player : NetworkBehaviour
 			if (otherObject.GetComponent<MoveAgent>().lifecount == 0)
 			{
 
-				strtemp = "Player" + this.pid + "가 Computer 를 죽였습니다";
+				killText = "Player" + this.pid + "가 Computer 를 죽였습니다";
 				Kill();
 
 				MoveAgent enemyobject = otherObject.GetComponent<MoveAgent>();
@@ -326,7 +326,7 @@ public partial class Player : NetworkBehaviour
 	}
 	IEnumerator Killcoroutine()
 	{
-		KillLog.GetComponentInChildren<Text>().text = strtemp;
+		KillLog.GetComponentInChildren<Text>().text = killText;
 		KillLog.SetActive(true);
 		yield return new WaitForSeconds(4.0f);
 		KillLog.SetActive(false);
