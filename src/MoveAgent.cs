@@ -22,7 +22,6 @@ public partial class MoveAgent : NetworkBehaviour
     public AudioClip footSound;
 
 
-    private int i;
     public NavMeshAgent agent;
     private IEnumerator coroutine;
 

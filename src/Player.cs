@@ -22,7 +22,6 @@ public partial class Player : NetworkBehaviour
 	public AudioClip doorClose;
 	public AudioClip footSound;
 
-	int i;
 	public Image bloodScreen;
 	public AudioSource audiosource;
 	[SerializeField]
